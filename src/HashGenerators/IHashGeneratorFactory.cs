@@ -1,0 +1,7 @@
+namespace ValteMex.Sftp.Shared.HashGenerators
+{
+    public interface IHashGeneratorFactory
+    {
+        IHashGenerator CreateHashGenerator(HashType hashType);
+    }
+}

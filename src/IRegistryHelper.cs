@@ -1,0 +1,9 @@
+namespace ValteMex.Sftp.Shared
+{
+    public interface IRegistryHelper
+    {
+        void SetSecurityPolicyAppliedFlag();
+
+        bool IsSecurityPolicyApplied();
+    }
+}

@@ -1,0 +1,13 @@
+using System.Runtime.InteropServices;
+
+namespace ValteMex.Sftp.Shared
+{
+    [ComVisible(true)]
+    [Guid("BFCBEC1D-3FDF-4ca7-A191-F486F4A01904")]
+    public enum SessionType
+    {
+        Unknown,
+        Scp,
+        Sftp
+    }
+}
