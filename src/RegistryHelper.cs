@@ -17,7 +17,7 @@ namespace ValteMex.Sftp.Shared
                     return;
                 }
 
-                key.SetValue(SecurityPolicyValueName, true, RegistryValueKind.String);
+                key.SetValue(SecurityPolicyValueName, true.ToString(), RegistryValueKind.String);
             }
         }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Configuration.Install;
 using System.IO;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
@@ -74,8 +75,69 @@ namespace ValteMex.Sftp.Shared
             {
                 var result = new List<IPAddress>();
 
+                if (!IsRunning)
+                {
+                    return result;
+                }
+
+                string[] bindingAddresses = GetSettings().BindingAddresses ?? new string[] { };
+
+                foreach (NetworkInterface networkInterface in NetworkInterface.GetAllNetworkInterfaces())
+                {
+                    foreach (UnicastIPAddressInformation unicastAddress in networkInterface.GetIPProperties().UnicastAddresses)
+                    {
+                        IPAddress ip = unicastAddress.Address;
+
+                        if (!result.Contains(ip) && Array.Exists(bindingAddresses, bindingAddress => IsBoundTo(ip, bindingAddress)))
+                        {
+                            result.Add(ip);
+                        }
+                    }
+                }
+
                 return result;
             }
+        }
+
+        /// <summary>
+        /// Tells whether a local address is named by a binding address: a single address, a subnet
+        /// given as address/prefix length, or 0.0.0.0 or :: for every address of their family.
+        /// </summary>
+        private static bool IsBoundTo(IPAddress ip, string bindingAddress)
+        {
+            if (String.IsNullOrEmpty(bindingAddress) || String.IsNullOrEmpty(bindingAddress.Trim()))
+            {
+                return false;
+            }
+
+            string[] parts = bindingAddress.Trim().Split('/');
+            IPAddress network = IPAddress.Parse(parts[0].Trim());
+
+            if (network.AddressFamily != ip.AddressFamily)
+            {
+                return false;
+            }
+
+            if (network.Equals(IPAddress.Any) || network.Equals(IPAddress.IPv6Any))
+            {
+                return true;
+            }
+
+            byte[] ipBytes = ip.GetAddressBytes();
+            byte[] networkBytes = network.GetAddressBytes();
+            int prefixLength = (parts.Length == 2) ? Int32.Parse(parts[1].Trim()) : ipBytes.Length * 8;
+
+            for (int bit = 0; bit < prefixLength; bit++)
+            {
+                int mask = 0x80 >> (bit % 8);
+
+                if ((ipBytes[bit / 8] & mask) != (networkBytes[bit / 8] & mask))
+                {
+                    return false;
+                }
+            }
+
+            return true;
         }
 
         /// <summary>

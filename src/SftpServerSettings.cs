@@ -378,6 +378,8 @@ namespace ValteMex.Sftp.Shared
                 }
             }
 
+            Directory.CreateDirectory(Path.GetDirectoryName(SftpConstants.GetFullPathToSettings()));
+
             using (XmlTextWriter writer = new XmlTextWriter(SftpConstants.GetFullPathToSettings(), null))
             {
                 writer.Formatting = Formatting.Indented;

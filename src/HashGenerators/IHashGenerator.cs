@@ -1,5 +1,11 @@
 namespace ValteMex.Sftp.Shared.HashGenerators
 {
+    public enum HashType
+    {
+        Legacy,
+        Sha512
+    }
+
     public interface IHashGenerator
     {
         string CreateSalt();
