@@ -35,7 +35,10 @@ namespace System.ServiceProcess
             {
                 using (RegistryKey key = OpenServiceKey(false))
                 {
-                    return GetProcess(key) != null ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped;
+                    using (Process process = GetProcess(key))
+                    {
+                        return process != null ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped;
+                    }
                 }
             }
         }
