@@ -232,6 +232,12 @@ namespace ValteMex.Sftp.Shared
             }
             catch (Exception)
             {
+                try
+                {
+                    myInstaller.Rollback(savedState);
+                }
+                catch (Exception) { }
+
                 return false;
             }
             return true;

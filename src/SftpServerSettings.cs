@@ -165,7 +165,7 @@ namespace ValteMex.Sftp.Shared
                 else
                 {
                     // This should just be a stand-alone IP address.
-                    if (!IPAddress.TryParse(address, out addrObj))
+                    if (!IPAddress.TryParse(address.Trim(), out addrObj))
                     {
                         return false;
                     }

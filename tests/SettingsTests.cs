@@ -84,7 +84,7 @@ namespace ValteMex.Sftp.Shared.Tests
         [Fact]
         public void AddressesSubnetsAndBlankEntriesPass()
         {
-            var addresses = new[] { "192.168.0.1", "fe80::1", "10.0.0.0/8", "2001:db8::/32", "", " " };
+            var addresses = new[] { "192.168.0.1", " fe80::1", "10.0.0.0/8", "2001:db8::/32", "", " " };
             var settings = new SftpServerSettings();
             settings.BindingAddresses = addresses;
             settings.BlockedAddresses = addresses;

@@ -12,9 +12,11 @@ namespace ValteMex.Sftp.Shared.HashGenerators
 
         public string ComputeHash(string password, string salt)
         {
-            var provider = new SHA1CryptoServiceProvider();
-            var pass = Encoding.UTF8.GetBytes(password ?? "");
-            return System.Convert.ToBase64String(provider.ComputeHash(pass));
+            using (var provider = new SHA1CryptoServiceProvider())
+            {
+                var pass = Encoding.UTF8.GetBytes(password ?? "");
+                return System.Convert.ToBase64String(provider.ComputeHash(pass));
+            }
         }
 
         public bool Validate(string enteredData, string storedHash, string salt)

@@ -8,17 +8,21 @@ namespace ValteMex.Sftp.Shared.HashGenerators
     {
         public string CreateSalt()
         {
-            var rngCryptoServiceProvider = new RNGCryptoServiceProvider();
-            var data = new byte[16]; // 16 bytes
-            rngCryptoServiceProvider.GetBytes(data);
-            return Convert.ToBase64String(data);
+            using (var rngCryptoServiceProvider = new RNGCryptoServiceProvider())
+            {
+                var data = new byte[16]; // 16 bytes
+                rngCryptoServiceProvider.GetBytes(data);
+                return Convert.ToBase64String(data);
+            }
         }
 
         public string ComputeHash(string password, string salt)
         {
-            var sha512 = new SHA512Cng();
-            var saltedPassword = Encoding.UTF8.GetBytes(salt + password);
-            return Convert.ToBase64String(sha512.ComputeHash(saltedPassword));
+            using (var sha512 = new SHA512Cng())
+            {
+                var saltedPassword = Encoding.UTF8.GetBytes(salt + password);
+                return Convert.ToBase64String(sha512.ComputeHash(saltedPassword));
+            }
         }
 
         public bool Validate(string enteredData, string storedHash, string salt)

@@ -42,6 +42,14 @@ namespace System.Configuration.Install
             }
         }
 
+        public override void Rollback(IDictionary savedState)
+        {
+            foreach (Installer installer in CreateInstallers())
+            {
+                installer.Rollback(savedState);
+            }
+        }
+
         private IEnumerable<Installer> CreateInstallers()
         {
             foreach (Type type in Assembly.LoadFrom(path).GetExportedTypes())

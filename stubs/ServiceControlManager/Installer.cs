@@ -16,5 +16,9 @@ namespace System.Configuration.Install
         public virtual void Uninstall(IDictionary savedState)
         {
         }
+
+        public virtual void Rollback(IDictionary savedState)
+        {
+        }
     }
 }

@@ -22,5 +22,10 @@ namespace System.ServiceProcess
         {
             Registry.LocalMachine.DeleteSubKeyTree(ServiceController.ServicesKeyPath + ServiceName, false);
         }
+
+        public override void Rollback(IDictionary savedState)
+        {
+            Uninstall(savedState);
+        }
     }
 }
