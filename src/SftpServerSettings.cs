@@ -200,95 +200,95 @@ namespace ValteMex.Sftp.Shared
                 return result;
             }
 
-            XmlElement bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/BindingAddresses");
+            XmlElement elem = (XmlElement)doc.SelectSingleNode("Settings/BindingAddresses");
 
-            if (bindingAddrElem != null)
+            if (elem != null)
             {
-                result.BindingAddresses = (bindingAddrElem.InnerText ?? String.Empty).Trim().Split(',');
+                result.BindingAddresses = (elem.InnerText ?? String.Empty).Trim().Split(',');
             }
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/BlockedAddresses");
+            elem = (XmlElement)doc.SelectSingleNode("Settings/BlockedAddresses");
 
-            if (bindingAddrElem != null)
+            if (elem != null)
             {
-                result.BlockedAddresses = (bindingAddrElem.InnerText ?? String.Empty).Trim().Split(',');
+                result.BlockedAddresses = (elem.InnerText ?? String.Empty).Trim().Split(',');
             }
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/PortNumber");
+            elem = (XmlElement)doc.SelectSingleNode("Settings/PortNumber");
 
-            if (bindingAddrElem != null)
+            if (elem != null)
             {
                 ushort portNum;
 
-                if (ushort.TryParse((bindingAddrElem.InnerText ?? String.Empty).Trim(), out portNum))
+                if (ushort.TryParse((elem.InnerText ?? String.Empty).Trim(), out portNum))
                 {
                     result.PortNumber = portNum;
                 }
                 else
                 {
-                    throw new FormatException("Unable to read port number from string \"" + bindingAddrElem.InnerText + "\".");
+                    throw new FormatException("Unable to read port number from string \"" + elem.InnerText + "\".");
                 }
             }
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/RootDirectory");
+            elem = (XmlElement)doc.SelectSingleNode("Settings/RootDirectory");
 
-            if (bindingAddrElem != null)
+            if (elem != null)
             {
-                if (Path.IsPathRooted((bindingAddrElem.InnerText ?? String.Empty).Trim()))
+                if (Path.IsPathRooted((elem.InnerText ?? String.Empty).Trim()))
                 {
-                    if (new DriveInfo(Path.GetPathRoot(bindingAddrElem.InnerText.Trim())).DriveType == DriveType.Network)
+                    if (new DriveInfo(Path.GetPathRoot(elem.InnerText.Trim())).DriveType == DriveType.Network)
                     {
-                        throw new FormatException("Specified RootDirectory \"" + bindingAddrElem.InnerText.Trim() + "\" is mapped network drive.");
+                        throw new FormatException("Specified RootDirectory \"" + elem.InnerText.Trim() + "\" is mapped network drive.");
                     }
 
-                    result.RootDirectory = bindingAddrElem.InnerText.Trim();
+                    result.RootDirectory = elem.InnerText.Trim();
                 }
                 else
                 {
-                    throw new FormatException("Specified RootDirectory \"" + bindingAddrElem.InnerText.Trim() + "\" is not an absolute path.");
+                    throw new FormatException("Specified RootDirectory \"" + elem.InnerText.Trim() + "\" is not an absolute path.");
                 }
             }
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/AllowScp");
-            result.AllowScp = ReadBool(bindingAddrElem, true);
+            elem = (XmlElement)doc.SelectSingleNode("Settings/AllowScp");
+            result.AllowScp = ReadBool(elem, true);
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/AllowSftp");
-            result.AllowSftp = ReadBool(bindingAddrElem, true);
+            elem = (XmlElement)doc.SelectSingleNode("Settings/AllowSftp");
+            result.AllowSftp = ReadBool(elem, true);
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/AllowFileOverwrite");
-            result.AllowFileOverwrite = ReadBool(bindingAddrElem, true);
+            elem = (XmlElement)doc.SelectSingleNode("Settings/AllowFileOverwrite");
+            result.AllowFileOverwrite = ReadBool(elem, true);
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/AutoRenameOnOverwrite");
-            result.AutoRenameOnOverwrite = ReadBool(bindingAddrElem, true);
+            elem = (XmlElement)doc.SelectSingleNode("Settings/AutoRenameOnOverwrite");
+            result.AutoRenameOnOverwrite = ReadBool(elem, true);
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/AllowAnonymousLogin");
-            result.AllowAnonymousLogin = ReadBool(bindingAddrElem, false);
+            elem = (XmlElement)doc.SelectSingleNode("Settings/AllowAnonymousLogin");
+            result.AllowAnonymousLogin = ReadBool(elem, false);
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/ClientAliveInterval");
-            result.ClientAliveInterval = ReadInt(bindingAddrElem, 0);
+            elem = (XmlElement)doc.SelectSingleNode("Settings/ClientAliveInterval");
+            result.ClientAliveInterval = ReadInt(elem, 0);
 
             AllowedOperationFlags ops = AllowedOperationFlags.None;
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/Ops/UploadFile");
-            if (ReadBool(bindingAddrElem, false)) { ops = ops | AllowedOperationFlags.UploadFile; }
+            elem = (XmlElement)doc.SelectSingleNode("Settings/Ops/UploadFile");
+            if (ReadBool(elem, false)) { ops = ops | AllowedOperationFlags.UploadFile; }
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/Ops/DownloadFile");
-            if (ReadBool(bindingAddrElem, false)) { ops = ops | AllowedOperationFlags.DownloadFile; }
+            elem = (XmlElement)doc.SelectSingleNode("Settings/Ops/DownloadFile");
+            if (ReadBool(elem, false)) { ops = ops | AllowedOperationFlags.DownloadFile; }
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/Ops/RenameFile");
-            if (ReadBool(bindingAddrElem, false)) { ops = ops | AllowedOperationFlags.RenameFile; }
+            elem = (XmlElement)doc.SelectSingleNode("Settings/Ops/RenameFile");
+            if (ReadBool(elem, false)) { ops = ops | AllowedOperationFlags.RenameFile; }
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/Ops/ListDir");
-            if (ReadBool(bindingAddrElem, false)) { ops = ops | AllowedOperationFlags.ListDir; }
+            elem = (XmlElement)doc.SelectSingleNode("Settings/Ops/ListDir");
+            if (ReadBool(elem, false)) { ops = ops | AllowedOperationFlags.ListDir; }
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/Ops/DeleteFile");
-            if (ReadBool(bindingAddrElem, false)) { ops = ops | AllowedOperationFlags.DeleteFile; }
+            elem = (XmlElement)doc.SelectSingleNode("Settings/Ops/DeleteFile");
+            if (ReadBool(elem, false)) { ops = ops | AllowedOperationFlags.DeleteFile; }
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/Ops/CreateDir");
-            if (ReadBool(bindingAddrElem, false)) { ops = ops | AllowedOperationFlags.CreateDir; }
+            elem = (XmlElement)doc.SelectSingleNode("Settings/Ops/CreateDir");
+            if (ReadBool(elem, false)) { ops = ops | AllowedOperationFlags.CreateDir; }
 
-            bindingAddrElem = (XmlElement)doc.SelectSingleNode("Settings/Ops/RemoveDir");
-            if (ReadBool(bindingAddrElem, false)) { ops = ops | AllowedOperationFlags.RemoveDir; }
+            elem = (XmlElement)doc.SelectSingleNode("Settings/Ops/RemoveDir");
+            if (ReadBool(elem, false)) { ops = ops | AllowedOperationFlags.RemoveDir; }
 
             XmlElement userNode = (XmlElement)doc.SelectSingleNode("Settings/Users");
             if (userNode != null)
