@@ -21,21 +21,18 @@ namespace ValteMex.Sftp.Shared
             _users = new Dictionary<string, PasswordHash>();
             _crypto = new SHA1CryptoServiceProvider();
 
-            var hashGeneratorFactory = new HashGeneratorFactory();
-            this.hashValidator = new HashValidator(hashGeneratorFactory);
+            this.hashValidator = new HashValidator(new HashGeneratorFactory());
         }
 
         internal SftpUsers(XmlElement elem) : this()
         {
             foreach (XmlElement childElem in elem.SelectNodes("user"))
             {
-                var passwordHash = new PasswordHash()
+                this._users[childElem.GetAttribute("username")] = new PasswordHash()
                 {
                     Salt = childElem.GetAttribute("salt"),
                     Hash = childElem.InnerText.Trim()
                 };
-
-                this._users[childElem.GetAttribute("username")] = passwordHash;
             }
         }
 

@@ -14,13 +14,11 @@ namespace ValteMex.Sftp.Shared.HashGenerators
             var hashGenerator = hashGeneratorFactory.CreateHashGenerator(HashType.Sha512);
             var salt = hashGenerator.CreateSalt();
 
-            var passwordHash = new PasswordHash()
+            return new PasswordHash()
             {
                 Hash = hashGenerator.ComputeHash(password, salt),
                 Salt = salt
             };
-
-            return passwordHash;
         }
 
         public bool ValidatePassword(string password, PasswordHash passwordHash)
